@@ -34,7 +34,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Dependencies
 
         public SupportCategory Category
         {
-            get { return SupportCategory.Configuration; }
+            get { return SupportCategory.scConfiguration; }
         }
 
         public string DisplayName

@@ -50,7 +50,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.InstallationSett
 		{
 			// Reported under the licence category although the files are setup and configuration
 			// data.
-			get { return SupportCategory.License; }
+			get { return SupportCategory.scLicense; }
 		}
 
 		public string DisplayName

@@ -210,7 +210,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
         /// unrecognised one. If none has been set yet, OpenSubKey is called on null and the result
         /// is NoInformation.
         /// </summary>
-        private string GetRegistryCheckInfo(string xmlPath, Version version, string versionPath, string globalPath, SupportInfoType infoType)
+        internal static string GetRegistryCheckInfo(string xmlPath, Version version, string versionPath, string globalPath, SupportInfoType infoType)
         {
             bool returnValue = false;
             bool checkSuccessful = true;
@@ -345,7 +345,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
         /// Path may also be "torneTecProgramFiles" here. A missing Dependencies/Files node throws,
         /// giving NoInformation.
         /// </summary>
-        private string GetDependencyCheckInfo(string xmlPath, Version version, string versionPath, string globalPath, string torneTecProgrammFilesDirectory, SupportInfoType infoType)
+        internal static string GetDependencyCheckInfo(string xmlPath, Version version, string versionPath, string globalPath, string torneTecProgrammFilesDirectory, SupportInfoType infoType)
         {
             bool returnValue = false;
             bool checkSuccessful = true;
