@@ -84,10 +84,9 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Dependencies
                             fileInf = new System.IO.FileInfo(match.Groups[1].Captures[0].Value);
                             if (fileInf.Exists)
                             {
-                                // The reader is not disposed, so each matched file stays open
-                                // until the finalizer runs.
                                 pycFile = fileInf.OpenText();
                                 content = pycFile.ReadToEnd();
+                                pycFile.Dispose();
                                 pos = content.IndexOf("$Revision: ");
                                 if (pos >= 0)
                                 {

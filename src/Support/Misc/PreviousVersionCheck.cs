@@ -109,6 +109,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
                                     string globalRootPath = string.Empty;
                                     string torneTecProductFilesRootPath = string.Empty;
                                     string registryKey = string.Empty;
+                                    Microsoft.Win32.RegistryKey instanceKey = null;
 
                                     // This is empty only when the file name ends with an
                                     // underscore. The break then leaves the loop, so later entries
@@ -158,8 +159,9 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
                                     // The detailed checks run only when the installation instance
                                     // key exists under HKLM. Otherwise the version is reported as
                                     // not installed, which does not mark the check INCORRECT.
-                                    if ((!string.IsNullOrEmpty(registryKey)) && (Microsoft.Win32.Registry.LocalMachine.OpenSubKey(registryKey) != null))
+                                    if ((!string.IsNullOrEmpty(registryKey)) && ((instanceKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(registryKey)) != null))
                                     {
+                                        instanceKey.Close();
                                         // Version needs two to four numeric parts. A name such as
                                         // "2" throws, and the whole report becomes NoInformation.
                                         Version version = new Version(versionPath);
@@ -294,24 +296,22 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
                                             // case-sensitive string match.
                                             if (childRegistryNode.Attributes["CheckValue"] != null && childRegistryNode.Attributes["CheckValue"].Value == "true" && actualValueString != nominalValueString)
                                             {
-                                                // The message reads the BaseKey attribute directly.
-                                                // A node without it throws here and the result
-                                                // becomes NoInformation.
-                                                checkInfo = string.Format("{0}\t\tRegistry value '{1}\\{2}\\{3}' is incorrect:\n\t\t\tactual value: {4}\n\t\t\tnominal value: {5}\n\n", checkInfo, childNode.Attributes["BaseKey"].Value.ToString(), registryPath, childRegistryNode.Attributes["Name"].Value.ToString(), actualValueString, nominalValueString);
+                                                checkInfo = string.Format("{0}\t\tRegistry value '{1}\\{2}\\{3}' is incorrect:\n\t\t\tactual value: {4}\n\t\t\tnominal value: {5}\n\n", checkInfo, baseKey.Name, registryPath, childRegistryNode.Attributes["Name"].Value.ToString(), actualValueString, nominalValueString);
                                                 checkSuccessful = false;
                                             }
                                         }
                                         else
                                         {
-                                            checkInfo = string.Format("{0}\t\tRegistry value '{1}\\{2}\\{3}' not found.\n\n", checkInfo, childNode.Attributes["BaseKey"].Value.ToString(), registryPath, childRegistryNode.Attributes["Name"].Value.ToString());
+                                            checkInfo = string.Format("{0}\t\tRegistry value '{1}\\{2}\\{3}' not found.\n\n", checkInfo, baseKey.Name, registryPath, childRegistryNode.Attributes["Name"].Value.ToString());
                                             checkSuccessful = false;
                                         }
                                     }
                                 }
+                                regKey.Close();
                             }
                             else
                             {
-                                checkInfo = string.Format("{0}\t\tRegistry key '{1}\\{2}' not found.\n\n", checkInfo, childNode.Attributes["BaseKey"].Value.ToString(), registryPath);
+                                checkInfo = string.Format("{0}\t\tRegistry key '{1}\\{2}' not found.\n\n", checkInfo, baseKey.Name, registryPath);
                                 checkSuccessful = false;
                             }
                         }
