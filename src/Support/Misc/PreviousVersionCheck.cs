@@ -56,7 +56,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
         /// </summary>
         private String GenerateInstallationCheckInfo(SupportInfoType infoType)
         {
-            bool returnValue = false;
+            bool errorOccurred = false;
             bool checkSuccessful = true;
             string checkInfo = string.Empty;
             try
@@ -188,10 +188,10 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
             }
             catch (Exception)
             {
-                returnValue = true;
+                errorOccurred = true;
             }
 
-            if (returnValue)
+            if (errorOccurred)
             {
                 checkInfo = Properties.Resources.NoInformation;
             }
@@ -214,7 +214,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
         /// </summary>
         internal static string GetRegistryCheckInfo(string xmlPath, Version version, string versionPath, string globalPath, SupportInfoType infoType)
         {
-            bool returnValue = false;
+            bool errorOccurred = false;
             bool checkSuccessful = true;
             string checkInfo = string.Empty;
             Microsoft.Win32.RegistryKey baseKey = null;
@@ -320,10 +320,10 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
             }
             catch (Exception)
             {
-                returnValue = true;
+                errorOccurred = true;
             }
 
-            if (returnValue)
+            if (errorOccurred)
             {
                 checkInfo = Properties.Resources.NoInformation;
             }
@@ -347,7 +347,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
         /// </summary>
         internal static string GetDependencyCheckInfo(string xmlPath, Version version, string versionPath, string globalPath, string torneTecProgrammFilesDirectory, SupportInfoType infoType)
         {
-            bool returnValue = false;
+            bool errorOccurred = false;
             bool checkSuccessful = true;
             string checkInfo = string.Empty;
             try
@@ -394,10 +394,10 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
             }
             catch (Exception)
             {
-                returnValue = true;
+                errorOccurred = true;
             }
 
-            if (returnValue)
+            if (errorOccurred)
             {
                 checkInfo = Properties.Resources.NoInformation;
             }
