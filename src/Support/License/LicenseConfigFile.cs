@@ -45,7 +45,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.License
                                 // Registry.GetValue needs a full key name starting with a hive
                                 // name such as HKEY_LOCAL_MACHINE. Any other BaseKey throws, and
                                 // collection stops there.
-                                string fullKey = string.Format("{0}\\{1}", childNode.Attributes["BaseKey"].Value.ToString(), childNode.Attributes["Name"].Value.ToString());
+                                string fullKey = string.Format("{0}\\{1}", childNode.Attributes["BaseKey"].Value, childNode.Attributes["Name"].Value);
                                 foreach (System.Xml.XmlNode childRegistryNode in childNode.ChildNodes)
                                 {
                                     if (childRegistryNode.Attributes["Name"] != null)
@@ -53,7 +53,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.License
                                         // A missing value returns the empty default and a missing
                                         // key returns null. Convert.ToString turns null into an
                                         // empty string, so both are skipped.
-                                        string rootPath = Convert.ToString(Microsoft.Win32.Registry.GetValue(fullKey, childRegistryNode.Attributes["Name"].Value.ToString(), string.Empty));
+                                        string rootPath = Convert.ToString(Microsoft.Win32.Registry.GetValue(fullKey, childRegistryNode.Attributes["Name"].Value, string.Empty));
                                         if (!string.IsNullOrEmpty(rootPath))
                                         {
                                             rootDirs.Add(rootPath);

@@ -140,7 +140,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
                                                     {
                                                         if (childRegistryValueNode.Attributes["Name"].Value == "GUID")
                                                         {
-                                                            registryKey = string.Format("{0}{1}", "SOFTWARE\\torneTec\\InstallationInformation\\InstallationInstances\\", childRegistryValueNode.InnerXml.ToString());
+                                                            registryKey = string.Format("{0}{1}", "SOFTWARE\\torneTec\\InstallationInformation\\InstallationInstances\\", childRegistryValueNode.InnerXml);
                                                             break;
                                                         }
                                                     }
@@ -254,7 +254,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
 
                         if (childNode.Attributes["Name"] != null && childNode.Attributes["CheckExist"] != null && childNode.Attributes["CheckExist"].Value == "true")
                         {
-                            string registryPath = String.Format("{0}", childNode.Attributes["Name"].Value.ToString());
+                            string registryPath = childNode.Attributes["Name"].Value;
                             Microsoft.Win32.RegistryKey regKey = baseKey.OpenSubKey(registryPath);
                             if (regKey != null)
                             {
@@ -262,11 +262,11 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
                                 {
                                     if (childRegistryNode.Attributes["Name"] != null && childRegistryNode.Attributes["CheckExist"] != null && childRegistryNode.Attributes["CheckExist"].Value == "true")
                                     {
-                                        Object value = regKey.GetValue(childRegistryNode.Attributes["Name"].Value.ToString());
+                                        Object value = regKey.GetValue(childRegistryNode.Attributes["Name"].Value);
                                         if (value != null)
                                         {
                                             string actualValueString = value.ToString();
-                                            string nominalValueString = childRegistryNode.InnerXml.ToString();
+                                            string nominalValueString = childRegistryNode.InnerXml;
 
                                             // RTT_INSTALLATION_PATH stands for the expected
                                             // folder. GetDirectoryName drops the trailing
@@ -279,7 +279,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
                                                 // Version compares parts numerically, so 1.10 counts
                                                 // as later than 1.9.
                                                 Version checkVersion = new Version("1.9");
-                                                if ((childRegistryNode.Attributes["Name"].Value.ToString() != "InstallationRoot") && (version >= checkVersion))
+                                                if ((childRegistryNode.Attributes["Name"].Value != "InstallationRoot") && (version >= checkVersion))
                                                 {
                                                     nominalValueString = versionPath + "Main\\";
                                                 }
@@ -296,13 +296,13 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin.Support.Misc
                                             // case-sensitive string match.
                                             if (childRegistryNode.Attributes["CheckValue"] != null && childRegistryNode.Attributes["CheckValue"].Value == "true" && actualValueString != nominalValueString)
                                             {
-                                                checkInfo = string.Format("{0}\t\tRegistry value '{1}\\{2}\\{3}' is incorrect:\n\t\t\tactual value: {4}\n\t\t\tnominal value: {5}\n\n", checkInfo, baseKey.Name, registryPath, childRegistryNode.Attributes["Name"].Value.ToString(), actualValueString, nominalValueString);
+                                                checkInfo = string.Format("{0}\t\tRegistry value '{1}\\{2}\\{3}' is incorrect:\n\t\t\tactual value: {4}\n\t\t\tnominal value: {5}\n\n", checkInfo, baseKey.Name, registryPath, childRegistryNode.Attributes["Name"].Value, actualValueString, nominalValueString);
                                                 checkSuccessful = false;
                                             }
                                         }
                                         else
                                         {
-                                            checkInfo = string.Format("{0}\t\tRegistry value '{1}\\{2}\\{3}' not found.\n\n", checkInfo, baseKey.Name, registryPath, childRegistryNode.Attributes["Name"].Value.ToString());
+                                            checkInfo = string.Format("{0}\t\tRegistry value '{1}\\{2}\\{3}' not found.\n\n", checkInfo, baseKey.Name, registryPath, childRegistryNode.Attributes["Name"].Value);
                                             checkSuccessful = false;
                                         }
                                     }
