@@ -133,7 +133,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin
 
         #endregion
 
-        private bool IsRTTInstalaltionStandard()
+        private bool IsRTTInstallationStandard()
         {
             // Check the integrity of a standard installation
             if (File.Exists(ProduktRootDirectoryInfo.FullName + "\\Main\\bin\\RealTimeTestManager.exe"))
@@ -142,7 +142,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin
                 return false;
         }
 
-        #region IActivate Members
+        #region IActivateDynamic Members
 
 
         public bool CanActivate()
@@ -155,7 +155,7 @@ namespace torneTec.RealTimeTesting.SessionManagerPlugin
             return false;
         }
 
-        #endregion IActivate Members
+        #endregion IActivateDynamic Members
 
 
     }
